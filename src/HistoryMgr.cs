@@ -20,7 +20,7 @@ namespace swiftbrowser
         }
         //---------------------------------------------------
         #region MgrMethods
-        private void add_address_to_history(string url)
+        public void add_address_to_history(string url)
         {
             // Exact, case-sensitive match; a repeat address changes neither the list nor the file.
             if (_urls.Contains(url)) return;
@@ -41,9 +41,10 @@ namespace swiftbrowser
                 stream = info.Open(FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
             }
 
-            // Closing the writer flushes the buffered line to disk.
+            // Closing the writer flushes the buffered line to disk. The line ends in CRLF, which
+            // load_historys splits on, on every platform.
             StreamWriter writer = new StreamWriter(stream);
-            writer.WriteLine(url);
+            writer.Write(url + "\r\n");
             writer.Close();
             stream.Close();
         }
@@ -63,7 +64,7 @@ namespace swiftbrowser
 
             StreamReader reader = new StreamReader(stream);
             string content = reader.ReadToEnd();
-            // Splits on CRLF, which matches what WriteLine writes on Windows. Empty entries are
+            // Splits on CRLF, which matches what add_address_to_history writes. Empty entries are
             // dropped, so a trailing newline or blank lines add nothing. Lines are added without a
             // duplicate check.
             string[] urls = content.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -105,6 +106,10 @@ namespace swiftbrowser
         //--------------------------------------------
         #region SingleTonProcess
         private static HistoryMgr _instance = new HistoryMgr();
+        private HistoryMgr()
+        {
+            load_historys();
+        }
         #endregion
     }
 }

@@ -157,6 +157,7 @@ namespace swiftbrowser
 			newPage.Text = (curBrowser.Document as IHTMLDocument2).title+"(双击关闭)";
 			// 设置地址栏
 			tool_combo_address.Text = e.uRL as string;
+			HistoryMgr.instance.add_address_to_history(e.uRL as string);
 		}
 		
 		void browser_NewWindow3(object sender, DWebBrowserEvents2_NewWindow3Event e)
@@ -475,7 +476,7 @@ namespace swiftbrowser
 		}
 
 		/// <summary>
-		/// Draws the title in a box at (5,5), sized from the tab rectangle minus 15 by 2. For a
+		/// Draws the title in a box 5 pixels into the tab at y 5, sized from the tab rectangle minus 15 by 2. For a
 		/// 150-pixel tab that box is 135 wide, and a red 25x20 frame starts 135 pixels from the
 		/// tab's left edge with the close image at its corner. Any exception is shown in a message
 		/// box.
@@ -489,7 +490,7 @@ namespace swiftbrowser
 				if (!string.IsNullOrEmpty(tab_main.TabPages[e.Index].Text))
 				{
 					Rectangle focusRect = new Rectangle();
-					focusRect.X = 5;
+					focusRect.X = r.X + 5;
 					focusRect.Y = 5;
 					focusRect.Width = (r.Width - 15);
 					focusRect.Height = (r.Height - 2);
@@ -513,8 +514,6 @@ namespace swiftbrowser
 						e.Graphics.DrawImage(img, topPoint);
 					}
 				}
-				
-				e.Graphics.Dispose();
 			}catch(Exception ex){
 				MessageBox.Show(ex.Message, "ExpTab控件已崩溃", MessageBoxButtons.OK);
 			}
@@ -579,15 +578,18 @@ namespace swiftbrowser
 			// tab_main
 			// 
 			this.tab_main.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+			this.tab_main.DrawMode = TabDrawMode.OwnerDrawFixed;
 			this.tab_main.ItemSize = new Size(150, 25);
 			this.tab_main.Location = new Point(3, 41);
 			this.tab_main.Name = "tab_main";
 			this.tab_main.SelectedIndex = 0;
 			this.tab_main.ShowToolTips = true;
 			this.tab_main.Size = new Size(1004, 610);
+			this.tab_main.SizeMode = TabSizeMode.Fixed;
 			this.tab_main.TabIndex = 3;
 			this.tab_main.SelectedIndexChanged += new EventHandler(this.tab_main_SelectedIndexChanged);
 			this.tab_main.DoubleClick += new EventHandler(this.tab_main_DoubleClick);
+			this.tab_main.DrawItem += new DrawItemEventHandler(this.tab_main_DrawItem);
 			// 
 			// toolbar_main
 			// 
@@ -743,6 +745,7 @@ namespace swiftbrowser
 			this.menu_file_exit.Name = "menu_file_exit";
 			this.menu_file_exit.Size = new Size(44, 21);
 			this.menu_file_exit.Text = "退出";
+			this.menu_file_exit.Click += new EventHandler(this.menu_file_exit_Click);
 			// 
 			// notify_icon
 			// 
@@ -752,6 +755,7 @@ namespace swiftbrowser
 			this.notify_icon.ContextMenuStrip = this.notify_menu;
 			this.notify_icon.Icon = (Icon)resources.GetObject("notify_icon.Icon");
 			this.notify_icon.Text = "离线浏览器";
+			this.notify_icon.Visible = true;
 			this.notify_icon.MouseDoubleClick += new MouseEventHandler(this.notify_icon_MouseDoubleClick);
 			// 
 			// notify_menu
