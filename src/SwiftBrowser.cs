@@ -476,10 +476,10 @@ namespace swiftbrowser
 		}
 
 		/// <summary>
-		/// Draws the title in a box 5 pixels into the tab at y 5, sized from the tab rectangle minus 15 by 2. For a
-		/// 150-pixel tab that box is 135 wide, and a red 25x20 frame starts 135 pixels from the
-		/// tab's left edge with the close image at its corner. Any exception is shown in a message
-		/// box.
+		/// Draws the title in a box 5 pixels into the tab at y 5, sized from the tab rectangle minus
+		/// 15 by 2. For a 150-pixel tab that box is 135 wide, and a red 25x20 frame starts 135 pixels
+		/// from the tab's left edge with the close image at its corner. Any exception is shown in a
+		/// message box.
 		/// </summary>
 		void tab_main_DrawItem(object sender, DrawItemEventArgs e)
 		{
