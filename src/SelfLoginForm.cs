@@ -81,9 +81,9 @@ namespace swiftbrowser
         void btn_login_Click(object sender, EventArgs e)
         {
             // Disabled until RunWorkerCompleted, because calling RunWorkerAsync while the worker
-            // is busy throws.
+            // is busy throws. The typed captcha code is read here, on the form's thread.
             btn_login.Enabled = false;
-            bg_worker.RunWorkerAsync();
+            bg_worker.RunWorkerAsync(txt_verify_code.Text);
         }
         #endregion
 
@@ -112,7 +112,7 @@ namespace swiftbrowser
         #region Login
         void bg_worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            string game_code = txt_verify_code.Text;
+            string game_code = e.Argument as string;
             // Status strings from the login manager go through ReportProgress, so they reach the
             // UI thread in ProgressChanged.
             CommonReceiver receiver = new CommonReceiver(UserSessionMgr.instance.Account, bg_worker);
@@ -182,11 +182,17 @@ namespace swiftbrowser
                }
                 catch(Exception ep){
                     // A captcha message in the exception shows the game-captcha image and marks
-                    // the run as failed, so no upload happens from this run.
+                    // the run as failed, so no upload happens from this run. Any other exception
+                    // fails the run with its message.
                     if(ep.Message.Contains("验证码"))
                     {
                         _login_result.ErrMessage = "出现游戏验证码, 请输入";
                         refresh_game_code();
+                        _login_result.StatusCode = partner.LoginStatusCode.NET_FAILED;
+                    }
+                    else
+                    {
+                        _login_result.ErrMessage = "获取用户信息失败, " + ep.Message;
                         _login_result.StatusCode = partner.LoginStatusCode.NET_FAILED;
                     }
                 }
@@ -206,10 +212,10 @@ namespace swiftbrowser
         void bg_worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             btn_login.Enabled = true;
-            partner.LoginResult result = e.Result as partner.LoginResult;
+            partner.LoginResult result = e.Error == null ? e.Result as partner.LoginResult : null;
             if(result == null)
             {
-                // A missing result gets a generic retry message.
+                // A run that threw, or a missing result, gets a generic retry message.
                 setStatus("登录失败, 请重试下吧");
                 return;
             }
@@ -371,16 +377,28 @@ namespace swiftbrowser
         #region GameCode
         void refresh_game_code()
         {
-            // Called both from the refresh button and from the login run's captcha handler.
+            // Called both from the refresh button and from the login run's captcha handler on the
+            // worker thread, so the picture is set through Invoke on the form's thread.
             Image img = getValidateCode();
-            pic_game_code.Image = img;
+            Invoke(new Action(() => pic_game_code.Image = img));
         }
         void btn_game_code_Click(object sender, EventArgs e)
         {
+            // No game address before a login has reached the game.
+            if (_gameUrl == null)
+            {
+                setStatus("请先点击<开始登录>");
+                return;
+            }
             refresh_game_code();
         }
         void btn_submit_game_code_Click(object sender, EventArgs e)
         {
+            if (_gameUrl == null)
+            {
+                setStatus("请先点击<开始登录>");
+                return;
+            }
             // A successful submit uploads the session, just as a successful login does.
             bool ok = submitValidateCode(txt_game_code.Text);
             if (ok)

@@ -60,11 +60,13 @@ namespace swiftbrowser
 		}
 		
 		/// <summary>
-		/// Every close path asks for confirmation here, and answering anything but Yes cancels the
-		/// close.
+		/// A close that an exit menu has already confirmed (_intentExit) goes ahead; every other
+		/// close path asks for confirmation here, and answering anything but Yes cancels the close.
 		/// </summary>
 		void SwiftBrowser_FormClosing(object sender, FormClosingEventArgs e)
 		{
+			if (_intentExit)
+				return;
 			DialogResult res = MessageBox.Show("确认退出吗?", "确认退出", MessageBoxButtons.YesNo);
 			if (res != DialogResult.Yes) {
 				e.Cancel = true;
@@ -91,7 +93,7 @@ namespace swiftbrowser
 				{
 					TabPage t = tab_main.TabPages[i];
 					AxWebBrowser existing = t.Controls[0] as AxWebBrowser;
-					if (existing != null)
+					if (existing != null && existing.Document != null)
 					{
 						string tab_url = (existing.Document as IHTMLDocument2).url;
 						if (tab_url.Equals(url))
@@ -201,7 +203,7 @@ namespace swiftbrowser
 		int generate_acc_id(string url)
 		{
 			int accid = 0;
-			if (url.LastIndexOf('=')<0)
+			if (url.LastIndexOf('=')<0 || Regex.IsMatch(url, @"/astd/\d+/game"))
 			{
 				var m = Regex.Match(url, @"/astd/(\d+)/game");
 				if (!m.Success) return accid;
@@ -362,9 +364,13 @@ namespace swiftbrowser
 
 		void close_page_of_tab(TabPage page)
 		{
-			// Removes the browser first, then detaches the page from the tab control.
+			// Removes the browser first, then detaches the page from the tab control, and disposes
+			// both.
+			Control browser = page.Controls[0];
 			page.Controls.RemoveAt(0);
 			tab_main.Controls.Remove(page);
+			browser.Dispose();
+			page.Dispose();
 		}
 		
 		void tab_main_DoubleClick(object sender, EventArgs e)
@@ -399,7 +405,7 @@ namespace swiftbrowser
 			} else if (e.ClickedItem == tool_btn_forward) {
 				b.GoForward();
 			} else if (e.ClickedItem == tool_btn_refresh) {
-				b.Refresh();
+				b.CtlRefresh();
 			} else if (e.ClickedItem == tool_btn_go) {
 				b.Navigate(tool_combo_address.Text);
 			} else if (e.ClickedItem == tool_btn_search) {

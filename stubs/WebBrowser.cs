@@ -82,7 +82,8 @@ namespace AxSHDocVw
             if (_index < _history.Count - 1) load(++_index);
         }
 
-        public new void Refresh()
+        /// <summary>Reloads the page; Refresh stays the control's repaint, as in IE's wrapper.</summary>
+        public void CtlRefresh()
         {
             if (_index >= 0) load(_index);
         }

@@ -127,8 +127,10 @@ public class MainWindowTests : IDisposable
         Ui.run(() =>
         {
             Ui.click(Ui.browser(tabs.TabPages[0]), "公告");
+            var closed = Ui.browser(tabs.SelectedTab);
             Ui.call(form, "tab_main_DoubleClick", tabs, EventArgs.Empty);
             Assert.Single(tabs.TabPages);
+            Assert.True(closed.IsDisposed);
             Ui.call(form, "tab_main_DoubleClick", tabs, EventArgs.Empty);
             Assert.Single(tabs.TabPages);
             Assert.Equal("about:blank", Ui.url(tabs.TabPages[0]));
@@ -219,7 +221,7 @@ public class MainWindowTests : IDisposable
             Ui.call(form, "notify_icon_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
             Assert.True(form.Visible);
             var boxes = Ui.answer(DialogResult.Yes, () => Ui.get<ToolStripMenuItem>(form, "menu_notify_exit").PerformClick());
-            Assert.Equal(2, boxes.Count);
+            Assert.Single(boxes);
             Assert.True(form.IsDisposed);
         });
     }

@@ -15,6 +15,11 @@ public class SelfLoginTests : IDisposable
 
     void open(int accid)
     {
+        // As under a debugger, a window touched from another thread throws. Dead tray icons go
+        // first: Mono's touch their window when they are finalized.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        Control.CheckForIllegalCrossThreadCalls = true;
         form = new SelfLoginForm();
         form.setInfo(7, "c2f9a1", accid);
         var worker = Ui.get<BackgroundWorker>(form, "bg_worker");
@@ -26,6 +31,7 @@ public class SelfLoginTests : IDisposable
     public void Dispose()
     {
         Ui.run(() => form.Dispose());
+        Control.CheckForIllegalCrossThreadCalls = false;
     }
 
     T control<T>(string name)
@@ -76,6 +82,18 @@ public class SelfLoginTests : IDisposable
             login();
             Assert.Contains("正在登录...", progress);
             Assert.StartsWith("上传成功, ", status);
+        });
+    }
+
+    [Fact]
+    public void a_game_server_that_fails_ends_the_run_with_a_retry_message()
+    {
+        Ui.run(() =>
+        {
+            open(5);
+            login();
+            Assert.Equal("登录失败, 请重试下吧", status);
+            Assert.True(control<Button>("btn_login").Enabled);
         });
     }
 
@@ -135,6 +153,9 @@ public class SelfLoginTests : IDisposable
         Ui.run(() =>
         {
             open(3);
+            Ui.call(form, "btn_game_code_Click", null, EventArgs.Empty);
+            Ui.call(form, "btn_submit_game_code_Click", null, EventArgs.Empty);
+            Assert.Equal("请先点击<开始登录>", status);
             login();
             Assert.Equal("出现游戏验证码, 请输入", status);
             var picture = control<PictureBox>("pic_game_code");

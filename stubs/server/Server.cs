@@ -20,7 +20,7 @@ public static class Server
     {
         public int server_type, server_id;
         public string role, name, password, game_roles;
-        public bool login_captcha, game_captcha;
+        public bool login_captcha, game_captcha, game_closed;
     }
 
     // The one site user and the accounts it has; accid 9 belongs to someone else.
@@ -32,9 +32,10 @@ public static class Server
         { 2, new Account { server_type = 1, server_id = 12, role = "李四", name = "lisi", password = "pw2", game_roles = "李四:20", login_captcha = true } },
         { 3, new Account { server_type = 2, server_id = 3, role = "王五", name = "wangwu", password = "pw3", game_roles = "王五:41", game_captcha = true } },
         { 4, new Account { server_type = 2, server_id = 3, role = "赵六", name = "zhaoliu", password = "pw4", game_roles = "钱七:17" } },
+        { 5, new Account { server_type = 1, server_id = 12, role = "周九", name = "zhoujiu", password = "pw5", game_roles = "周九:3", game_closed = true } },
         { 9, new Account { server_type = 1, server_id = 5, role = "孙八", name = "sunba", password = "pw9", game_roles = "孙八:9" } },
     };
-    static HashSet<int> user_accounts = new HashSet<int> { 1, 2, 3, 4 };
+    static HashSet<int> user_accounts = new HashSet<int> { 1, 2, 3, 4, 5 };
 
     // Captcha codes by the login's lsid cookie or the game's JSESSIONID, login tickets by lsid,
     // game sessions by JSESSIONID, and those whose game asks for its captcha.
@@ -110,6 +111,12 @@ public static class Server
                 body = captcha(last_code);
                 type = "image/png";
             }
+            else if (path.StartsWith("/closed/"))
+            {
+                // The game server of a closed game: under maintenance.
+                response.StatusCode = 503;
+                body = page("维护中", "");
+            }
             else if (path.StartsWith("/game/root/"))
             {
                 body = game(path.Substring("/game/root/".Length), form, jsessionid);
@@ -147,6 +154,7 @@ public static class Server
             { "/astd/acc_login_self?accid=2", "自助登录2(登录验证码)" },
             { "/astd/acc_login_self?accid=3", "自助登录3(游戏验证码)" },
             { "/astd/acc_login_self?accid=4", "自助登录4(角色不存在)" },
+            { "/astd/acc_login_self?accid=5", "自助登录5(游戏维护中)" },
             { "/astd/acc_login_self?accid=9", "自助登录9(他人账号)" },
             { "/astd/online_fee?accid=1", "续费" },
             { other_host + "astd/online_fee?accid=1", "续费(另一主机)" },
@@ -200,7 +208,7 @@ public static class Server
         games[jsessionid] = a;
         if (a.game_captcha) game_captchas.Add(jsessionid);
         response.AppendHeader("Set-Cookie", "JSESSIONID=" + jsessionid + "; path=/");
-        return reply("status", "ok", "game", new Uri(new Uri(ConfigurationManager.AppSettings["HomeUrl"]), "game").AbsoluteUri, "jsessionid", jsessionid);
+        return reply("status", "ok", "game", new Uri(new Uri(ConfigurationManager.AppSettings["HomeUrl"]), a.game_closed ? "closed" : "game").AbsoluteUri, "jsessionid", jsessionid);
     }
 
     static byte[] game(string action, System.Collections.Specialized.NameValueCollection form, string jsessionid)
