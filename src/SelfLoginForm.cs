@@ -251,8 +251,8 @@ namespace swiftbrowser
         void upload_login_status()
         {
             // An empty error string means the upload worked.
-            string set_stession_error = UserSessionMgr.instance.pushSession();
-            if (set_stession_error.Length > 0)
+            string push_session_error = UserSessionMgr.instance.pushSession();
+            if (push_session_error.Length > 0)
             {
                 setStatus("上传登录状态到服务器失败, 请重试");
             }
@@ -357,9 +357,9 @@ namespace swiftbrowser
             /// </summary>
             model.AccountData _acc;
             System.ComponentModel.BackgroundWorker _worker;
-            public CommonReceiver(model.AccountData dt, System.ComponentModel.BackgroundWorker worker)
+            public CommonReceiver(model.AccountData account, System.ComponentModel.BackgroundWorker worker)
             {
-                _acc = dt;
+                _acc = account;
                 _worker = worker;
             }
             public void setLoginStatus(string status)

@@ -152,11 +152,11 @@ namespace swiftbrowser
 			AxWebBrowser curBrowser = sender as AxWebBrowser;
 			if (curBrowser == null)
 				return;
-			TabPage newPage = curBrowser.Parent as TabPage;
-			if (newPage == null)
+			TabPage page = curBrowser.Parent as TabPage;
+			if (page == null)
 				return;
 			// 设置标签
-			newPage.Text = (curBrowser.Document as IHTMLDocument2).title+"(双击关闭)";
+			page.Text = (curBrowser.Document as IHTMLDocument2).title+"(双击关闭)";
 			// 设置地址栏
 			tool_combo_address.Text = e.uRL as string;
 			HistoryMgr.instance.add_address_to_history(e.uRL as string);
@@ -211,8 +211,8 @@ namespace swiftbrowser
 				return accid;
 			}
 
-			string say = url.Substring(url.LastIndexOf('=') + 1);
-			int.TryParse(say, out accid);
+			string accid_text = url.Substring(url.LastIndexOf('=') + 1);
+			int.TryParse(accid_text, out accid);
 			return accid;
 		}
 
@@ -234,7 +234,7 @@ namespace swiftbrowser
 			
 			int uid = 0;
 			string suid = "";
-			string say = "";
+			string uauth = "";
 			var document = browser.Document as IHTMLDocument2;
 			if (document == null) return false;
 
@@ -252,23 +252,23 @@ namespace swiftbrowser
 				}
 				else if (cookie.Name == "uau")
 				{
-					say = cookie.Value;
+					uauth = cookie.Value;
 				}
 			}
 
 			// A missing or non-numeric uid cookie leaves uid at 0, and that value is still sent.
 			int.TryParse(suid, out uid);
-			string say_url = url;
+			string auth_url = url;
 			if (url.IndexOf('?') >= 0)
 			{
-				say_url += string.Format("&uid={0}&uau={1}", uid, say);
+				auth_url += string.Format("&uid={0}&uau={1}", uid, uauth);
 			} else
 			{
-				say_url += string.Format("?uid={0}&uau={1}", uid, say);
+				auth_url += string.Format("?uid={0}&uau={1}", uid, uauth);
 			}
 
 			// Passing a URL to Process.Start opens it in the system's default browser.
-			Process.Start(say_url);
+			Process.Start(auth_url);
 			return true;
 		}
 		
@@ -281,7 +281,7 @@ namespace swiftbrowser
 			
 			int uid = 0;
 			string suid = "";
-			string say = "";
+			string uauth = "";
 			var document = browser.Document as IHTMLDocument2;
 			if (document == null) return false;
 			// If a cookie name appears more than once, the later value overwrites the earlier one.
@@ -294,7 +294,7 @@ namespace swiftbrowser
 				} 
 				else if (cookie.Name == "uau")
 				{
-					say = cookie.Value;
+					uauth = cookie.Value;
 				}
 			}
 
@@ -302,7 +302,7 @@ namespace swiftbrowser
 			
 			// Returns true even if the launch fails, because start_config reports its own error
 			// and the URL should not also open in a tab.
-			start_config(uid, say, accid);
+			start_config(uid, uauth, accid);
 			
 			return true;
 		}
@@ -316,7 +316,7 @@ namespace swiftbrowser
 			
 			int uid = 0;
 			string suid = "";
-			string say = "";
+			string uauth = "";
 			var document = browser.Document as IHTMLDocument2;
 			if (document == null) return false;
 			List<Cookie> cookies = CommonUtils.generateCookies(document.cookie);
@@ -328,13 +328,13 @@ namespace swiftbrowser
 				} 
 				else if (cookie.Name == "uau")
 				{
-					say = cookie.Value;
+					uauth = cookie.Value;
 				}
 			}
 
 			int.TryParse(suid, out uid);
 			var dlg = new SelfLoginForm();
-			dlg.setInfo(uid, say, accid);
+			dlg.setInfo(uid, uauth, accid);
 			// The modal dialog blocks this handler until the user closes it.
 			dlg.ShowDialog();
 			return true;
