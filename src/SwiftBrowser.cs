@@ -514,11 +514,8 @@ namespace swiftbrowser
 						e.Graphics.DrawRectangle(p, r);
 					}
 					// 绘制标签页上的关闭按钮图片
-					using (Pen p = new Pen(Color.Black)) {
-						Point topPoint = new Point(r.X, r.Y);
-						Bitmap img = new Bitmap(Resources.btnClose);
-						e.Graphics.DrawImage(img, topPoint);
-					}
+					Point topPoint = new Point(r.X, r.Y);
+					e.Graphics.DrawImage(Resources.btnClose, topPoint);
 				}
 			}catch(Exception ex){
 				MessageBox.Show(ex.Message, "ExpTab控件已崩溃", MessageBoxButtons.OK);
